@@ -74,7 +74,7 @@ public class CellTransform : BaseScript {
 		if (stopChildrenMoving) {
 			var cells = GetComponentsInChildren<GameCell> ();
 			for (int i = 0; i < cells.Length; i++) {
-				// Set on a copied Vector2, so the children's stored speed stays unchanged.
+				// initSpeed is a field, so Set zeroes the children's stored speed in place.
 				cells [i].initSpeed.Set (0, 0);
 			}
 		}

@@ -90,7 +90,7 @@ public class UIGame : UIWindow
         Transform[] ts = transform.FindChild("objs").GetChildren();
         for (int i = 0; i < ts.Length; i++)
         {
-            Destroy(ts[i]);
+            Destroy(ts[i].gameObject);
         }
     }
 
@@ -123,7 +123,7 @@ public class UIGame : UIWindow
         string ss = LevelBase.active.isBoss ? "0" : string.Empty;
         for (int i = 0; i < textBullets.Length; i++)
         {
-            textBullets[i].text = string.Empty;
+            textBullets[i].text = ss;
         }
     }
 

@@ -176,7 +176,7 @@ public static class Utility2d
     /// </summary>
     public static float P2U(float pixel) { return pixel / PixelsPerUnit; }
     public static float U2P(float unit) { return unit * PixelsPerUnit; }
-    public static Vector3 P2UVec3(Vector3 v) { return new Vector3(v.x / PixelsPerUnit, v.y / PixelsPerUnit, v.z); }
+    public static Vector3 P2UVec3(this Vector3 v) { return new Vector3(v.x / PixelsPerUnit, v.y / PixelsPerUnit, v.z); }
     public static Vector3 U2PVec3(Vector3 v) { return new Vector3(v.x * PixelsPerUnit, v.y * PixelsPerUnit, v.z); }
 
     /// <summary>
