@@ -86,7 +86,7 @@ public class GameInput
 		}
 	}
 
-	public static Vector2 GetMousePoint(int idx)
+	public static Vector2 GetMousePoint(int idx = 0)
 	{
 		switch (Application.platform)
 		{

@@ -98,11 +98,6 @@ public class UISystem : SystemBase
 		return window && window.gameObject.activeInHierarchy;
 	}
 
-	public bool IsShowing(string name)
-	{
-		return IsShowing(Find(name));
-	}
-
 	public void RemoveWindow(UIWindow window)
 	{
 		UIWindow w;
