@@ -476,7 +476,7 @@ public static class Prefabs
             GameObject b = Go(i.ToString(), root);
             b.transform.localPosition = new Vector3(0, -3, 0);
             BossBody body = b.AddComponent<BossBody>();
-            body.rotateSpeed = 10 + 20 * i;
+            body.rotateSpeed = 5;
             body.fireCd = 1;
             body.fireGuns = new[] { "0", "1;2" };
             body.guns = new CellGun[3];
@@ -485,7 +485,7 @@ public static class Prefabs
                 GameCell c = Gun("gun" + i + k, b, -2, 0, colors[k], colors[k], -2.5f);
                 c.gameObject.tag = "Boss";
                 c.hp = 2;
-                c.transform.localPosition = k == 0 ? new Vector3(0, -0.6f, 0) : new Vector3(k == 1 ? -0.6f : 0.6f, 0.3f, 0);
+                c.transform.localPosition = k == 0 ? new Vector3(0, -0.6f, 0) : new Vector3(k == 1 ? -2.4f : 2.4f, 0, 0);
                 body.guns[k] = c.GetComponent<CellGun>();
             }
             b.SetActive(false);
