@@ -31,7 +31,7 @@ public class AssetSystem : SystemBase
 		//已加载，跳过
 		if (loadedAssets.ContainsKey(url)) 
 		{
-			loadedObject = loadedAssets[url];
+			loadedObject = Cached(url, assetName);
 			loadedLoader = null;
 			yield break;
 		}
@@ -74,7 +74,7 @@ public class AssetSystem : SystemBase
 		//已加载，跳过
 		if (loadedAssets.ContainsKey(url)) 
 		{
-			return loadedAssets[url];
+			return Cached(url, assetName);
 		}
 
 		object obj = assetLoader.Load(url);
@@ -96,6 +96,13 @@ public class AssetSystem : SystemBase
 			loadedAssets[url] = (Object)obj;
 		}
 		return obj;
+	}
+
+	// A cached bundle still hands out the named asset.
+	Object Cached(string url, string assetName)
+	{
+		var o = loadedAssets[url];
+		return o is AssetBundle && !string.IsNullOrEmpty(assetName) ? ((AssetBundle)o).LoadAsset(assetName) : o;
 	}
 
 	#region 卸载

@@ -70,7 +70,8 @@ namespace UnityEngine
             var old = contacts;
             contacts = now;
             foreach (var kv in now) Contact(kv.Key, kv.Value, old.ContainsKey(kv.Key) ? "Stay" : "Enter");
-            foreach (var kv in old) if (!now.ContainsKey(kv.Key)) Contact(kv.Key, kv.Value, "Exit");
+            // A pair ended by a destroy sends no Exit.
+            foreach (var kv in old) if (!now.ContainsKey(kv.Key) && kv.Key.Item1.go.Live && kv.Key.Item2.go.Live) Contact(kv.Key, kv.Value, "Exit");
         }
 
         static bool Overlap(BoxCollider2D a, BoxCollider2D b)
