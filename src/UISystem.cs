@@ -1,6 +1,7 @@
 // Window manager: loads window prefabs from "res://ui/NAME", keeps them by name, shows and hides them.
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -83,6 +84,7 @@ public class UISystem : SystemBase
 	public void Hide(string name)
 	{
 		UIWindow w = Find(name);
+		if (!w) w = windows.Values.FirstOrDefault(x => x && x.Name == name);
 		if (w) Hide(w);
 	}
 

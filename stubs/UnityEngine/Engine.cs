@@ -71,6 +71,8 @@ namespace UnityEngine
         public static void Step()
         {
             const float frame = 1f / 60;
+            // what the host's input destroyed between frames goes first, as if it came in the last frame's Update
+            Destroys();
             Time.frameCount++;
             Time.unscaledDeltaTime = frame;
             Time.dt = frame * Time.timeScale;
