@@ -442,6 +442,7 @@ public class ListCtrl : BaseScript
         for (int i = 0, count = transform.childCount; i < count; i++)
         {
             var child = transform.GetChild(i);
+            if (items.Contains(child.gameObject)) continue; // already added before Start
             AddLayoutElement(child.gameObject);
             Add(child.gameObject);
         }
