@@ -20,7 +20,8 @@ public static class Boot
     {
         Engine.Reset();
         Common.ClearTimers();
-        Save = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Save = Path.Combine(Path.GetTempPath(), "game-tests");
+        if (Directory.Exists(Save)) Directory.Delete(Save, true);
         Engine.SetPaths(Path.Combine(AppContext.BaseDirectory, "StreamingAssets"), Save);
         Engine.SetScreen(720, 1280);
         Engine.SetPlatform(RuntimePlatform.Android);
