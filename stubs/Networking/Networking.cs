@@ -7,8 +7,8 @@ namespace UnityEngine.Networking.NetworkSystem
     public class PeerInfoMessage
     {
         public string address;
-        public int port, connectionId;
-        public bool isHost, isYou;
+        public int connectionId;
+        public bool isYou;
     }
 }
 
@@ -17,7 +17,6 @@ namespace UnityEngine.Networking
     public class NetworkConnection
     {
         public int connectionId;
-        public string address = "127.0.0.1";
         internal NetworkManager client;
     }
 
@@ -84,7 +83,7 @@ namespace UnityEngine.Networking
                 isNetworkActive = true;
                 h.Join(this, h.nextId++);
             }
-            else OnClientDisconnect(new NetworkConnection { address = networkAddress });
+            else OnClientDisconnect(new NetworkConnection());
         }
 
         public void StopClient()
@@ -125,7 +124,7 @@ namespace UnityEngine.Networking
                 {
                     var peers = new List<PeerInfoMessage>();
                     foreach (var p in list)
-                        if (p.client != this) peers.Add(new PeerInfoMessage { address = "127.0.0.1", port = networkPort, connectionId = p.connectionId, isYou = p == c });
+                        if (p.client != this) peers.Add(new PeerInfoMessage { address = "127.0.0.1", connectionId = p.connectionId, isYou = p == c });
                     mm.peers = peers;
                     if (mm.LostHostOnClient(c)) continue;
                 }
@@ -153,7 +152,7 @@ namespace UnityEngine.Networking
         public virtual void OnClientDisconnect(NetworkConnection conn) { }
     }
 
-    public enum SceneChangeOption { StayInOnlineScene, SwitchToOfflineScene }
+    public enum SceneChangeOption { StayInOnlineScene }
 
     public class NetworkMigrationManager : MonoBehaviour
     {

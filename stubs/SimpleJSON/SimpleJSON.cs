@@ -8,9 +8,9 @@ using System.Text.Json;
 public class JSONNode
 {
     public virtual JSONNode this[string key] { get { return JSONMissing.Node; } set { } }
-    public virtual JSONNode this[int index] { get { return JSONMissing.Node; } set { } }
+    public virtual JSONNode this[int index] { get { return JSONMissing.Node; } }
     public virtual int Count { get { return 0; } }
-    public virtual string Value { get { return ""; } set { } }
+    public virtual string Value { get { return ""; } }
     public int AsInt { get { double d; return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? (int)d : 0; } }
     public float AsFloat { get { float f; return float.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : 0; } }
     // Objects and arrays print as JSON, values as their plain text.
@@ -28,8 +28,6 @@ public class JSONNode
         return ReferenceEquals(a, b);
     }
     public static bool operator !=(JSONNode a, object b) { return !(a == b); }
-    public override bool Equals(object o) { return this == o; }
-    public override int GetHashCode() { return base.GetHashCode(); }
 }
 
 sealed class JSONMissing : JSONNode
@@ -42,7 +40,7 @@ public class JSONData : JSONNode
     string v;
     bool quoted;
     public JSONData(string v, bool quoted = true) { this.v = v; this.quoted = quoted; }
-    public override string Value { get { return v; } set { v = value ?? ""; quoted = true; } }
+    public override string Value { get { return v; } }
     internal override void Write(StringBuilder sb) { sb.Append(quoted ? Quote(v) : v); }
 }
 

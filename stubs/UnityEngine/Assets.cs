@@ -140,13 +140,6 @@ namespace UnityEngine
 
     public class WWWForm
     {
-        // the url-encoded body a POST would send
-        readonly StringBuilder body = new StringBuilder();
-        public void AddField(string fieldName, string value)
-        {
-            body.Append(body.Length > 0 ? "&" : "").Append(Uri.EscapeDataString(fieldName)).Append('=').Append(Uri.EscapeDataString(value));
-        }
-        public byte[] data { get { return Encoding.UTF8.GetBytes(body.ToString()); } }
     }
 
     // a bundle lists its assets one a line as name=resources/path; loading goes through Resources

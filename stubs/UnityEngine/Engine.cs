@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public static partial class Engine
     {
-        public static bool QuitRequested;
         static double fixedTime;
 
         // A fresh world: every live object destroyed (OnDisable/OnDestroy run), all state and registrations cleared.
@@ -25,7 +24,6 @@ namespace UnityEngine
             scenes.Clear();
             layers.Clear();
             pendingScene = null;
-            QuitRequested = false;
             Time.t = Time.ut = fixedTime = 0;
             Time.dt = Time.unscaledDeltaTime = 0;
             Time.frameCount = 0;

@@ -35,7 +35,6 @@ namespace UnityEngine.Events
         public int GetPersistentEventCount() { return m_Calls.Count; }
 
         protected void Add(Delegate d) { Runtime.Add(d); }
-        protected void Remove(Delegate d) { Runtime.RemoveAll(x => x.Equals(d)); }
 
         internal void AddPersistent(Delegate d, int mode, string s = null, int i = 0)
         {
@@ -65,7 +64,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { Add(call); }
-        public void RemoveListener(UnityAction call) { Remove(call); }
         public void Invoke() { foreach (UnityAction a in Run(Type.EmptyTypes)) a(); }
     }
 
@@ -74,7 +72,6 @@ namespace UnityEngine.Events
     {
         static readonly Type[] Sig = { typeof(T0) };
         public void AddListener(UnityAction<T0> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in Run(Sig, arg0)) a(arg0); }
     }
 
@@ -83,7 +80,6 @@ namespace UnityEngine.Events
     {
         static readonly Type[] Sig = { typeof(T0), typeof(T1) };
         public void AddListener(UnityAction<T0, T1> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
         public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> a in Run(Sig, arg0, arg1)) a(arg0, arg1); }
     }
 }
@@ -97,9 +93,6 @@ namespace UnityEditor.Events
     {
         public static void AddPersistentListener(UnityEvent ev, UnityAction call) { ev.AddPersistent(call, 1); }
         public static void AddPersistentListener<T0>(UnityEvent<T0> ev, UnityAction<T0> call) { ev.AddPersistent(call, 0); }
-        public static void AddPersistentListener<T0, T1>(UnityEvent<T0, T1> ev, UnityAction<T0, T1> call) { ev.AddPersistent(call, 0); }
-        public static void AddVoidPersistentListener(UnityEventBase ev, UnityAction call) { ev.AddPersistent(call, 1); }
         public static void AddStringPersistentListener(UnityEventBase ev, UnityAction<string> call, string arg) { ev.AddPersistent(call, 2, arg); }
-        public static void AddIntPersistentListener(UnityEventBase ev, UnityAction<int> call, int arg) { ev.AddPersistent(call, 3, null, arg); }
     }
 }

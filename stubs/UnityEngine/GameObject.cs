@@ -74,7 +74,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(Type type) { return comps.FirstOrDefault(type.IsInstanceOfType); }
         public T[] GetComponents<T>() { return comps.OfType<T>().ToArray(); }
 
         public T GetComponentInChildren<T>(bool includeInactive = false)

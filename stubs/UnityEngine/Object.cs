@@ -16,7 +16,6 @@ namespace UnityEngine
 
         public virtual string name { get { return objName; } set { objName = value; } }
         public int GetInstanceID() { return id; }
-        public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         public static implicit operator bool(Object o) { return !(o is null) && !o.destroyed; }
         public static bool operator ==(Object a, Object b) { return a ? ReferenceEquals(a, b) : !b; }

@@ -7,15 +7,12 @@ namespace UnityEngine
     {
         public Vector3 origin, direction;
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float distance) { return origin + direction * distance; }
     }
 
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
         public float distance;
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public class Collider : Component
@@ -49,7 +46,7 @@ namespace UnityEngine
                     exit = Math.Min(exit, Math.Max(t0, t1));
                 }
                 if (enter >= 0 && enter <= exit && enter <= maxDistance && enter < hit.distance)
-                    hit = new RaycastHit { collider = b, distance = enter, point = ray.GetPoint(enter) };
+                    hit = new RaycastHit { collider = b, distance = enter };
             }
             if (hit.collider == null) hit = default;
             return hit.collider != null;

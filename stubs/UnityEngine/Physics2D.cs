@@ -44,7 +44,6 @@ namespace UnityEngine
     public class Collision2D
     {
         public GameObject gameObject { get; internal set; }
-        public Collider2D collider { get; internal set; }
     }
 
     public static partial class Engine
@@ -97,7 +96,7 @@ namespace UnityEngine
         static void Hit(Collider2D self, Collider2D other, bool trigger, string phase)
         {
             if (!self.go.Live || !self.go.activeInHierarchy) return;
-            var args = new object[] { trigger ? other : (object)new Collision2D { gameObject = other.go, collider = other } };
+            var args = new object[] { trigger ? other : (object)new Collision2D { gameObject = other.go } };
             string name = (trigger ? "OnTrigger" : "OnCollision") + phase + "2D";
             foreach (Component c in self.go.comps.ToArray()) Send(c, name, args);
         }

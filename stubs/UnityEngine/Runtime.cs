@@ -25,7 +25,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position, deltaPosition;
         public float deltaTime;
         public TouchPhase phase;
@@ -67,7 +66,6 @@ namespace UnityEngine
         public static bool GetButton(string buttonName) { return held.Contains(buttonName); }
         public static bool GetButtonDown(string buttonName) { return down.Contains(buttonName); }
         public static bool GetButtonUp(string buttonName) { return up.Contains(buttonName); }
-        public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
         public static bool GetMouseButton(int button) { return held.Contains(button); }
@@ -92,7 +90,7 @@ namespace UnityEngine
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static string bundleIdentifier { get { return "com.example.game"; } }
         public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
-        public static void Quit() { Engine.QuitRequested = true; }
+        public static void Quit() { }
     }
 
     // Kept in memory; Save writes persistentDataPath/PlayerPrefs.json, Engine.SetPaths loads it.
@@ -105,8 +103,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") { return data.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
         public static void SetInt(string key, int value) { data[key] = value; }
         public static void SetString(string key, string value) { data[key] = value; }
-        public static bool HasKey(string key) { return data.ContainsKey(key); }
-        public static void DeleteKey(string key) { data.Remove(key); }
         public static void DeleteAll() { data.Clear(); }
 
         public static void Save()
@@ -146,7 +142,6 @@ namespace UnityEngine
             return Engine.built[path] = o;
         }
 
-        public static T Load<T>(string path) where T : Object { return Load(path) as T; }
         public static ResourceRequest LoadAsync(string path) { return Engine.Queue(new ResourceRequest { path = path }); }
 
         public static void UnloadAsset(Object assetToUnload)

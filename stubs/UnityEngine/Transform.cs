@@ -12,7 +12,7 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
 
-        public Transform parent { get { return p; } set { SetParent(value); } }
+        public Transform parent { get { return p; } }
         internal Transform root { get { return p is null ? this : p.root; } }
         public int childCount { get { return kids.Count; } }
         public Transform GetChild(int index) { return kids[index]; }
@@ -48,7 +48,7 @@ namespace UnityEngine
             set { localRotation = p is null ? value : Quaternion.Inverse(p.rotation) * value; }
         }
 
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
         public Vector3 lossyScale { get { return p is null ? localScale : Vector3.Scale(p.lossyScale, localScale); } }
 
         public Vector3 TransformPoint(Vector3 point)

@@ -230,7 +230,6 @@ namespace UnityEngine
                 if (e.Current is IEnumerator nested) { co.stack.Push(nested); continue; }
                 co.wait = e.Current;
                 co.frame = Time.frameCount;
-                if (co.wait is WaitForSeconds w) co.until = Time.t + w.seconds;
                 break;
             }
         }
@@ -240,7 +239,6 @@ namespace UnityEngine
             bool later = Time.frameCount > co.frame;
             switch (co.wait)
             {
-                case WaitForSeconds _: return later && Due(co.until);
                 case WaitForEndOfFrame _: return false;
                 case Coroutine c: return c.done;
                 case AsyncOperation a: return later && a.isDone;
