@@ -1,7 +1,6 @@
 // Window manager: loads window prefabs from "res://ui/NAME", keeps them by name, shows and hides them.
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -18,7 +17,7 @@ public class UISystem : SystemBase
 	[HideInInspector]
 	public Object asyncObject;
 
-	Dictionary<string, UIWindow> windows = new Dictionary<string, UIWindow>();
+	List<UIWindow> windows = new List<UIWindow>();
 
 	public static GameObject CurrentSelectedGameObject
 	{
@@ -84,7 +83,6 @@ public class UISystem : SystemBase
 	public void Hide(string name)
 	{
 		UIWindow w = Find(name);
-		if (!w) w = windows.Values.FirstOrDefault(x => x && x.Name == name);
 		if (w) Hide(w);
 	}
 
@@ -102,16 +100,12 @@ public class UISystem : SystemBase
 
 	public void RemoveWindow(UIWindow window)
 	{
-		UIWindow w;
-		if (window.Name != null && windows.TryGetValue(window.Name, out w) && (object)w == window)
-		{
-			windows.Remove(window.Name);
-		}
+		windows.Remove(window);
 	}
 
 	public T GetWindow<T>() where T : UIWindow
 	{
-		foreach (UIWindow w in windows.Values)
+		foreach (UIWindow w in windows)
 		{
 			if (w is T && w) return (T)w;
 		}
@@ -139,10 +133,14 @@ public class UISystem : SystemBase
 		return App.Asset.Load("res://ui/" + name) as GameObject;
 	}
 
+	// By UIWindow.Name, which a caller may change after creation (e.g. "dlg_show_video").
 	UIWindow Find(string name)
 	{
-		UIWindow w;
-		return windows.TryGetValue(name, out w) && w ? w : null;
+		foreach (UIWindow w in windows)
+		{
+			if (w && w.Name == name) return w;
+		}
+		return null;
 	}
 
 	// Instantiate runs Awake at once for an active prefab, so the name is set again on the window.
@@ -153,7 +151,7 @@ public class UISystem : SystemBase
 		go.name = name;
 		UIWindow w = go.GetComponent<UIWindow>();
 		w.Name = name;
-		windows[name] = w;
+		windows.Add(w);
 		return w;
 	}
 }
