@@ -5,6 +5,7 @@ public class BossBody3 : BaseScript {
 
 	void OnBodyDie(object p){
 		var body = (BossBody)p;
+		if (System.Array.IndexOf (bodies, body.gameObject) < 0) return;
 		// Bodies must be named by their index in bodies, since the next one activated is index +
 		// 1.
 		int i = int.Parse (body.name);

@@ -209,6 +209,7 @@ public static class Prefabs
             CellGroup cg = g.AddComponent<CellGroup>();
             cg.horizontalShapes = shapes[i];
             cg.initShapeIndex = i == 0 ? 1 : 0;
+            cg.initColor = C.R;
             cg.cells = new GameCell[i + 1];
             for (int k = 0; k <= i; k++)
             {

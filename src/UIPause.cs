@@ -20,6 +20,11 @@ public class UIPause : UIWindow
     public void OnBtnQuit()
     {
         Hide();
+        Common.EmitEvent("game_resume");
         App.UI.Hide("game");
+        if (GameBase.active.Mode != "0")
+        {
+            App.UI.Show("start");
+        }
     }
 }

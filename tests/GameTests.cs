@@ -150,15 +150,19 @@ public class GameTests
         Boot.Click("btnResume");
         Engine.Run(0.5f);
         Assert.True(!Boot.Showing("pause") && Time.timeScale == 1 && Y("c0") < y);
+        Keys("Fire2");
+        Assert.Equal(C.G, G.player.CurCell.ColorType);
         G.gameObject.SendMessage("OnApplicationPause", true);
         Assert.True(Boot.Showing("pause") && Time.timeScale == 0);
         var level = F("level1");
         Boot.Click("btnReplay");
         Assert.True(!level && F("level1") && Time.timeScale == 1);
         Assert.Equal(y, Y("c0"), 3); // back at the start
+        Assert.Equal(C.R, G.player.CurCell.ColorType);
         Boot.Click("btnPause");
         Boot.Click("btnQuit");
         Assert.False(Boot.Showing("game")); Assert.True(Boot.Showing("level")); Assert.False(G.Started);
+        Assert.True(Time.timeScale == 1 && !G.Paused);
         Boot.Click("level3");
         G.maxReviveTimes = 0;
         Lose();

@@ -87,6 +87,19 @@ public class LevelTests
         Assert.All(deltas, d => Assert.True(d == 1 || d == 5));
         Assert.InRange(deltas.Count(d => d == 1), (int)Time.time - 1, (int)Time.time);
         Assert.Equal("Score: " + last, App.UI.GetWindow<UIGame>().textScore.GetComponent<Text>().text);
+        // a finished boss stays alive: only the dying body's own boss ends its level
+        var bosses = new[] { GameBase.active.CreateLevel(3), GameBase.active.CreateLevel(3) };
+        Engine.Step();
+        int lines = 0; EventEmitter.EventDelegate line = p => lines++;
+        Common.OnEvent("end_line", line);
+        Common.EmitEvent("body_die", bosses[1].GetComponent<BossBody3>().bodies[1].GetComponent<BossBody>());
+        Common.OffEvent("end_line", line);
+        Assert.Equal(1, lines);
+        Assert.True(bosses[0].GetComponent<BossBody3>().bodies[1]);
+        Boot.Click("btnPause");
+        Boot.Click("btnQuit");
+        Assert.True(Boot.Showing("start") && Time.timeScale == 1);
+        Boot.Click("btnEndless");
         Boot.Pointer<IPointerDownHandler>("magic1", ExecuteEvents.pointerDownHandler);
         Boot.Pointer<IPointerUpHandler>("magic1", ExecuteEvents.pointerUpHandler);
         for (int f = 0; f < 300 && !GameBase.active.Over; f++) Engine.Step();
