@@ -10,6 +10,8 @@ public class BaseScript : MonoBehaviour, ISerialize
 
     public static void SLog(object s)
     {
+        Debug.Log(s);
+        UIDebug.Log(Convert.ToString(s));
     }
 
     public static void SLog(string s)
@@ -19,6 +21,8 @@ public class BaseScript : MonoBehaviour, ISerialize
 
     public static void SLogWarn(object s)
     {
+        Debug.LogWarning(s);
+        UIDebug.Log(Convert.ToString(s), colorWarn);
     }
 
     public static void SLogWarn(string s)
@@ -28,6 +32,8 @@ public class BaseScript : MonoBehaviour, ISerialize
 
     public static void SLogError(object s)
     {
+        Debug.LogError(s);
+        UIDebug.Log(Convert.ToString(s), colorError);
     }
 
     public static void SLogError(string s)

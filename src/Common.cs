@@ -391,11 +391,18 @@ public static class Common
 	#region Array
 	public static void ArraySort<T>(T[] arr, Comparison<T> cmp=null)
 	{
-		// With no comparison given, fu answers 1 or -1 at random.
-		Array.Sort<T>(arr, cmp!=null?cmp:fu<T>);
+		if (cmp != null) {
+			Array.Sort<T>(arr, cmp);
+			return;
+		}
+		// With no comparison given, the array is shuffled by sorting it on random keys drawn once
+		// per item.
+		float[] keys = new float[arr.Length];
+		for (int i = 0; i < keys.Length; i++) {
+			keys [i] = UnityEngine.Random.Range (0, 1f);
+		}
+		Array.Sort (keys, arr);
 	}
-
-	static int fu<T>(T a,T b) { return UnityEngine.Random.Range (0, 1f) < 0.5 ? 1 : -1; }
 
 	#endregion
 

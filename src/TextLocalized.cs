@@ -13,7 +13,7 @@ public class TextLocalized : MonoBehaviour
 		get { if (!text) text = GetComponent<Text>(); return text; }
 	}
 
-	void Start()
+	void OnEnable()
 	{
 		UpdateText();
 	}

@@ -22,7 +22,9 @@ public class FrameworkTests
         Assert.Equal("Score: 7", Title().text);
         Assert.Equal("Missing String", Common.String("no_such_id"));
         App.Config.GetJson("lang", "2003")["14"] = "Points : {0}";
+        App.UI.Hide("start");
         Common.ChangeLanguage(SystemLanguage.French);
+        App.UI.Show("start");
         Assert.Equal("Points : 7", Title().text);
         Assert.Equal("", lvl.text);
         Assert.Equal((int)SystemLanguage.French, Record.Get("lang", -1));
@@ -180,6 +182,10 @@ public class FrameworkTests
         var arr = new[] { 3, 1, 2 };
         Common.ArraySort(arr, (x, y) => x - y);
         Assert.Equal(new[] { 1, 2, 3 }, arr);
+        var big = Enumerable.Range(0, 1000).ToArray();
+        for (int k = 0; k < 100; k++) Common.ArraySort(big);
+        Assert.NotEqual(Enumerable.Range(0, 1000), big);
+        Assert.Equal(Enumerable.Range(0, 1000), big.OrderBy(i => i));
         Assert.Equal(12, Common.StringGetIndex("item12", "item"));
         Assert.Equal(2, Common.StringGetIndex("item12"));
         Assert.Equal(2.5f, Utility2d.P2U(250));

@@ -62,7 +62,8 @@ public class ServiceTests : IDisposable
         Console.SetOut(sw);
         try { SDKSystem.ShowGame(); SDKSystem.ShowComment(); } finally { Console.SetOut(o); }
         Assert.StartsWith("OpenURL: http://apps.example/app/home/", sw.ToString());
-        Assert.Equal(2, sw.ToString().Split("OpenURL:").Length - 1);
+        Assert.Contains("OpenURL: " + SDKSystem.UrlApp + "&comment=1", sw.ToString());
+        Assert.Equal("http://apps.example/app/detail?id=com.example.game", SDKSystem.UrlApp);
     }
 
     [Fact]

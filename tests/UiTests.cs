@@ -304,6 +304,7 @@ public class UiTests
         IEnumerator Go() { yield return App.ChangeSceneAsync("demo"); done = true; }
         App.Instance.StartCoroutine(Go());
         App.ChangeScene("demo");
+        Assert.Contains("the scene [loading] has been changed before.", UIDebug.logString);
         Engine.Step();
         Assert.Null(Boot.Find("LoadingScene"));
         Engine.Step();
