@@ -59,6 +59,7 @@ static class Program
             case "show": App.UI.Show(arg, a.Length > 2 ? a[2] : ""); break;
             case "send": Find(arg, false).SendMessage(a[2], a.Length > 3 ? string.Join(" ", a, 3, a.Length - 3) : null); break;
             case "scene": App.ChangeScene(arg); break;
+            case "pause": Engine.SetApplicationPause(arg == "on"); break;
             case "look": Look(); break;
             default: Console.WriteLine("unknown command"); break;
         }

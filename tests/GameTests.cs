@@ -140,7 +140,7 @@ public class GameTests
     }
 
     [Fact]
-    public void PauseResumeReplayQuitAppPauseAndNextOnTheLastLevel()
+    public void PauseResumeReplayQuitAndNextOnTheLastLevel()
     {
         Play("level1");
         Boot.Click("btnPause");
@@ -152,7 +152,7 @@ public class GameTests
         Assert.True(!Boot.Showing("pause") && Time.timeScale == 1 && Y("c0") < y);
         Keys("Fire2");
         Assert.Equal(C.G, G.player.CurCell.ColorType);
-        G.gameObject.SendMessage("OnApplicationPause", true);
+        Boot.Click("btnPause");
         Assert.True(Boot.Showing("pause") && Time.timeScale == 0);
         var level = F("level1");
         Boot.Click("btnReplay");
@@ -169,6 +169,20 @@ public class GameTests
         Engine.Run(1.1f);
         Boot.Click("btnPositive"); // next after the last level replays it
         Assert.True(G.Started && G.Id == "3" && F("level3"));
+    }
+
+    [Fact]
+    public void TheAppGoingToTheBackgroundPausesTheGameUntilResumed()
+    {
+        Play("level1");
+        float y = Y("c0");
+        Engine.SetApplicationPause(true);
+        Engine.SetApplicationPause(false);
+        Engine.Run(0.5f);
+        Assert.True(Boot.Showing("pause") && G.Paused && Y("c0") == y);
+        Boot.Click("btnResume");
+        Engine.Run(0.5f);
+        Assert.True(Time.timeScale == 1 && Y("c0") < y);
     }
 
     [Fact]

@@ -194,7 +194,12 @@ public class UiTests
         Press(50, 0);
         Engine.Run(0.25f);
         Press(50, 0);
-        Assert.Equal("RDUL2R", got);
+        var l = EventTriggerListener.Get(s.gameObject);
+        l.onDrag = d => got += "d";
+        l.onPointerClick = d => got += "c";
+        Boot.Pointer("sw", ExecuteEvents.dragHandler);
+        Boot.Pointer("sw", ExecuteEvents.pointerClickHandler);
+        Assert.Equal("RDUL2Rdc", got);
     }
 
     [Fact]
