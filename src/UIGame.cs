@@ -145,10 +145,14 @@ public class UIGame : UIWindow
         game.StopGame();
         game.ResetGame();
 
-        // Level mode returns to the level list after the game is hidden.
+        // Level mode returns to the level list after the game is hidden, other modes to the start.
         if (GameBase.active.Mode == "0")
         {
             App.UI.Show("level");
+        }
+        else
+        {
+            App.UI.Show("start");
         }
 
         Common.OffEvent("button_magic_add", OnMagicAdd);

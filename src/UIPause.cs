@@ -22,9 +22,5 @@ public class UIPause : UIWindow
         Hide();
         Common.EmitEvent("game_resume");
         App.UI.Hide("game");
-        if (GameBase.active.Mode != "0")
-        {
-            App.UI.Show("start");
-        }
     }
 }

@@ -121,11 +121,6 @@ namespace UnityEngine
         public static void SetTouches(params Touch[] touches) { Input.touches = touches ?? new Touch[0]; }
 
         // The app leaving (true) or coming back to (false) the foreground: OnApplicationPause to every active behaviour.
-        public static void SetApplicationPause(bool pause)
-        {
-            foreach (GameObject go in objs.ToArray())
-                foreach (Component c in go.comps.ToArray())
-                    if (c.on) Send(c, "OnApplicationPause", new object[] { pause });
-        }
+        public static void SetApplicationPause(bool pause) { Each("OnApplicationPause", new object[] { pause }); }
     }
 }

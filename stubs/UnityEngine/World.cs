@@ -185,11 +185,11 @@ namespace UnityEngine
             }
         }
 
-        static void Each(string message)
+        static void Each(string message, object[] args = null)
         {
             foreach (GameObject go in objs.ToArray())
                 foreach (Component c in go.comps.ToArray())
-                    if (c.on && c.started) Send(c, message);
+                    if (c.on && c.started) Send(c, message, args);
         }
 
         // Invokes fire on disabled and inactive behaviours too, as in the engine.
