@@ -262,6 +262,7 @@ public static class Prefabs
             Button b = Btn("level" + i, w.gameObject, null, w.ShowUI, "game;1;0;" + i);
             G<Text>("label", b.gameObject).text = i.ToString();
         }
+        Btn("btnBack", w.gameObject, "3004", w.ShowUI, "start");
         return w.gameObject;
     }
 

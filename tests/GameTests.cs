@@ -163,6 +163,9 @@ public class GameTests
         Boot.Click("btnQuit");
         Assert.False(Boot.Showing("game")); Assert.True(Boot.Showing("level")); Assert.False(G.Started);
         Assert.True(Time.timeScale == 1 && !G.Paused);
+        Boot.Click("btnBack");
+        Assert.True(Boot.Showing("start") && !Boot.Showing("level"));
+        Boot.Click("btnLevel");
         Boot.Click("level3");
         G.maxReviveTimes = 0;
         Lose();
