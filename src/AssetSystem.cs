@@ -46,6 +46,11 @@ public class AssetSystem : SystemBase
 			{
 				LoadWWW www = (LoadWWW)loader;
 				var ab = www.LoadedAssetBundle;
+				// A failed download has no bundle: nothing is cached and no asset comes back.
+				if (ab == null) {
+					loadedObject = null;
+					return;
+				}
 				//U5以后大可以用AssetBundle.LoadAssetAsync加载出来
 				loadedAssets[url] = ab;//整个ab是一个毕竟，里面的所有资源都可以直接加载
 				// An empty name returns the bundle itself instead of one asset.
@@ -79,12 +84,15 @@ public class AssetSystem : SystemBase
 
 		object obj = assetLoader.Load(url);
 
-		// As in LoadAsync: a WWW without an assetName is returned uncached, and any other result
-		// is cached.
+		// As in LoadAsync: a WWW without an assetName is returned uncached, a failed bundle gives
+		// null, and any other result is cached.
 		if (obj is WWW) {
 			if (assetName != null) {
 				WWW www = (WWW)obj;
 				var ab = www.assetBundle;
+				if (ab == null) {
+					return null;
+				}
 				loadedAssets[url] = ab;//整个ab是一个毕竟，里面的所有资源都可以直接加载
 				if (assetName.Length > 0) {
 					obj = ab.LoadAsset(assetName);
@@ -118,7 +126,12 @@ public class AssetSystem : SystemBase
 
 	public void UnloadResource(Object obj)
 	{
-		Resources.UnloadAsset (obj);
+		// GameObjects can't be unloaded one by one: the engine frees them once nothing holds them.
+		if (obj is GameObject) {
+			Resources.UnloadUnusedAssets ();
+		} else if (obj != null) {
+			Resources.UnloadAsset (obj);
+		}
 	}
 
 	public void UnloadAssetBundle(string name, bool all=true)
@@ -138,8 +151,8 @@ public class AssetSystem : SystemBase
 
 	public void UnloadAllAssets()
 	{
-		// Bundles are unloaded with their loaded assets and other entries through Resources, then
-		// the cache is emptied.
+		// Bundles are unloaded with their loaded assets and other entries through UnloadResource,
+		// then the cache is emptied.
 		foreach (var kvp in loadedAssets) {
 			var o = kvp.Value;
 			if (o is AssetBundle) {

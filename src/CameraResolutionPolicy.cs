@@ -24,6 +24,10 @@ public class CameraResolutionPolicy : MonoBehaviour
             {
                 ret = App.Instance.resolutionPolicy;
             }
+            else if (ret == ResolutionPolicy.Default)
+            {
+                ret = ResolutionPolicy.ShowAll;
+            }
             return ret;
         }
     }

@@ -102,8 +102,8 @@ public class CellTransform : BaseScript {
 			if (transform.position.y - triggerDistanceToPlayer <= playerPosY) {
 				needTrigger = false;
 				Trigger ();
-				if (moveSpeed.y > 0) {
-					// For upward movers, dt is replaced by the time overshoot past the trigger
+				if (moveSpeed.y < 0) {
+					// For downward movers, dt is replaced by the time overshoot past the trigger
 					// line for this frame's rotation.
 					dt = (transform.position.y - playerPosY - this.triggerDistanceToPlayer) / moveSpeed.y;
 				}

@@ -357,6 +357,7 @@ public static class Common
 		t.Apply();
 		var path = P1 + file;
 		File.WriteAllBytes(path, t.EncodeToPNG());
+		UnityEngine.Object.Destroy(t);
 	}
 	#endregion
 

@@ -180,8 +180,7 @@ public class GameCell : ObjectBase2d {
 				sprite.material.color = c;
 			}
 			var trail = GetComponent<TrailRenderer> ();
-			if (trail) {
-				// Reads sprite without a check; cells with a trail but no sprite fail here.
+			if (trail && sprite) {
 				trail.startColor = sprite.material.color;
 			}
 			return;

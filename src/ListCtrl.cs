@@ -242,7 +242,7 @@ public class ListCtrl : BaseScript
         // waits for end of frame.
         if (direction == ListDirection.Horizontal || direction == ListDirection.Vertical)
             _UpdateShow();
-        else {
+        else if (direction == ListDirection.Grid) {
             if (!updating)
             {
                 StartCoroutine(UpdateShowCo());
@@ -375,7 +375,9 @@ public class ListCtrl : BaseScript
 
     private void DestroyItem(GameObject go)
     {
-        if (useItemCache)
+        // Items adopted from the editor have no type number in their name, so they are not cached.
+        int type;
+        if (useItemCache && int.TryParse(go.name, out type))
         {
             PauseItem(go, true);
             AddItemCache(go);
@@ -438,7 +440,7 @@ public class ListCtrl : BaseScript
         base.Active();
         InitLayout();
         // Children placed in the editor are adopted as items; they were not made through AddItem,
-        // so their names are not type numbers and caching them later fails to parse.
+        // so their names are not type numbers and removing them destroys them.
         for (int i = 0, count = transform.childCount; i < count; i++)
         {
             var child = transform.GetChild(i);
@@ -480,8 +482,8 @@ public class ListCtrl : BaseScript
                 }
                 var hGroup = GetComponent<HorizontalOrVerticalLayoutGroup>();
                 // Spacing applies between items: 3 items of width 100, spacing 10, padding 5+5
-                // give 300 + 10 + 20 = 330. With no items spacing subtracts once.
-                size.x += hGroup.padding.horizontal + hGroup.spacing * (items.Count - 1);
+                // give 300 + 10 + 20 = 330. With no items there is no spacing.
+                size.x += hGroup.padding.horizontal + hGroup.spacing * Mathf.Max(items.Count - 1, 0);
                 if (!autoSize)
                 {
                     size.y = GetComponent<RectTransform>().sizeDelta.y;
@@ -499,7 +501,7 @@ public class ListCtrl : BaseScript
                     }
                 }
                 var vGroup = GetComponent<HorizontalOrVerticalLayoutGroup>();
-                size.y += vGroup.padding.vertical + vGroup.spacing * (items.Count - 1);
+                size.y += vGroup.padding.vertical + vGroup.spacing * Mathf.Max(items.Count - 1, 0);
                 if (!autoSize)
                 {
                     size.x = GetComponent<RectTransform>().sizeDelta.x;

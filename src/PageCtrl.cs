@@ -161,6 +161,9 @@ public class PageCtrl : BaseScript, IBeginDragHandler, IEndDragHandler
     public virtual void SetCurPage(int i, bool move = true)
     {
         Setup();
+        // Content under half a page has no pages to go to.
+        if (TotalPage == 0)
+            return;
         // Page index runs row by row: with 3 columns and 2 rows, page 4 is column 1 of the second
         // row.
         i = Mathf.Clamp(i, 0, TotalPage - 1);

@@ -95,6 +95,8 @@ public class SoundSystem : SystemBase
 		if (source == null)
 		{
 			GameObject go = (GameObject)Instantiate(prefabAudioSource);
+			// The prefix leads the name, so GetAudioSource finds the source again.
+			go.name = prefix + go.name;
 			source = go.GetComponent<AudioSource>();
 
 			if (!loop)
@@ -103,6 +105,8 @@ public class SoundSystem : SystemBase
 				ds.Life = clip.length + 1;
 			}
 
+			// Sources that destroyed themselves leave the list.
+			playingSounds.RemoveAll(s => !s);
 			playingSounds.Add(source);
 		}
 

@@ -109,7 +109,7 @@ public class UIGame : UIWindow
             DOTween.Sequence().AppendInterval(0.6f).Append(t.DOLocalMoveY(t.localPosition.y - 30, 1.4f)).AppendCallback(() =>
             {
                 t.GetComponent<Text>().CrossFadeAlpha(0, 0.2f, false);
-            });
+            }).SetId(instanceId);
         }
     }
 

@@ -225,6 +225,9 @@ public class UIUnetDiscovery : UIWindow
         base.Remove();
         Common.OffEvent("server_connect", OnServerConnect);
         Common.OffEvent("client_connect", OnClientConnect);
+        myNetworkDiscovery.onReceivedBroadcast = null;
+        if (active == this)
+            active = null;
     }
 
     public override void OnShow()

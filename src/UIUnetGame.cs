@@ -42,7 +42,8 @@ public class UIUnetGame : UIWindow
     public void Stop()
     {
         userCancelled = true;
-        // Stops the side this window started; isServer is only set by StartServer and StartClient.
+        // Stops the side this window started; isServer is set by StartServer, StartClient and
+        // BecomeHost.
         if (networkMgr.isNetworkActive)
         {
             if (isServer)
@@ -73,6 +74,7 @@ public class UIUnetGame : UIWindow
         // until it works or quit.
         if (migrationMgr.BecomeNewHost(networkMgr.networkPort))
         {
+            isServer = true;
         }
         else
         {

@@ -135,7 +135,8 @@ public class FrameworkTests
         var s = App.Sound;
         Assert.Equal(new[] { "res://sound/a", "b" }, s.GetPrefabUrl("a:b"));
         Assert.Equal(new[] { "res://sound/x", null }, s.GetPrefabUrl("x"));
-        var m = s.PlayMusic(1001);
+        var m = s.PlayMusic(1001, "bgm");
+        Assert.True(s.Bgm == m && s.PlayMusic(1001, "bgm") == m);
         var e = s.PlayEffect(1004);
         s.MusicEnabled = false;
         Engine.Step();
@@ -274,5 +275,17 @@ public class FrameworkTests
         Assert.IsType<AssetBundle>(App.Asset.Load(ab, ""));
         App.Asset.UnloadAssetBundle(ab);
         Assert.NotSame(w, App.Asset.Load(ab, "w"));
+        string none = Path.Combine(Boot.Save, "none.ab");
+        Assert.Null(App.Asset.Load(none, "w"));
+        App.Instance.StartCoroutine(App.Asset.LoadAsync(none, "w"));
+        Engine.Run(0.1f);
+        Assert.Null(App.Asset.loadedObject);
+        App.Asset.Load("res://none");
+        var o = System.Console.Out;
+        var sw = new StringWriter();
+        System.Console.SetOut(sw);
+        try { App.Asset.UnloadAllAssets(); } finally { System.Console.SetOut(o); }
+        Assert.DoesNotContain("Error", sw.ToString());
+        Assert.NotSame(b, App.Asset.Load("res://cell/0"));
     }
 }

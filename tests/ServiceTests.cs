@@ -121,7 +121,8 @@ public class ServiceTests : IDisposable
         Assert.False(host.IsShowing() || finder.IsShowing());
         peer.StopClient();
         Assert.Contains("Player 1 left", Tips());
-        Boot.Click("btnStop");
+        Boot.Click("btnStop"); // stops the client only: the lobby started the host
+        g.networkMgr.StopHost();
         Boot.Click("btnJoin");
         Assert.Equal("Lost the connection to the host.", Dialog());
         peer.StartHost();
@@ -160,6 +161,8 @@ public class ServiceTests : IDisposable
         Boot.Click("btnStop");
         Assert.False(g.networkMgr.isNetworkActive);
         Assert.Null(Dialog());
+        peer.StartClient(); // the migrated host stopped too
+        Assert.False(peer.isNetworkActive);
     }
 
     [Fact]

@@ -125,6 +125,7 @@ public class UiTests
         var gg = grid.gameObject.AddComponent<GridLayoutGroup>();
         gg.constraintCount = 2;
         gg.spacing = new Vector2(10, 10);
+        var placed = Ui("placed", grid.gameObject); // placed in the editor: adopted, destroyed on removal
         Engine.Step();
         int reset = -1;
         l.onItemReset.AddListener((i, go) => reset = i);
@@ -132,7 +133,9 @@ public class UiTests
         var b = l.Get(1);
         l.Remove(1);
         Assert.True(reset == 1 && !b.activeSelf && l.Get(1) != b);
+        grid.Remove(0);
         Engine.Step();
+        Assert.True(placed == null && grid.ItemCount == 3);
         Assert.Equal(new Vector2(400, 180), ((RectTransform)l.transform).sizeDelta);
         Assert.Equal(new Vector2(210, 210), ((RectTransform)grid.transform).sizeDelta);
         Assert.Same(b, l.Add());
@@ -170,6 +173,9 @@ public class UiTests
             Assert.Equal(s * 0.5f, sr.normalizedPosition.x, 3);
         }
         Assert.Equal(1, page);
+        sr.content.sizeDelta = new Vector2(100, 600); // under half a page wide: no pages
+        pc.UpdateTotal();
+        pc.SetCurPage(1);
     }
 
     [Fact]

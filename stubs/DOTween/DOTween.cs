@@ -10,7 +10,7 @@ namespace DG.Tweening
     public abstract class Tween
     {
         public TweenCallback onComplete;
-        internal object target;
+        internal object target, id;
         internal bool unscaled, killed, done;
 
         internal virtual bool TargetAlive { get { return !(target is UnityEngine.Object o) || o; } }
@@ -89,14 +89,13 @@ namespace DG.Tweening
 
         public static Sequence Sequence() { return Add(new Sequence()); }
 
-        // Kills the running tweens whose target is the object, or whose target's instance id is the int.
+        // Kills the running tweens whose target is the object, or whose id equals it.
         public static int Kill(object targetOrId)
         {
             int n = 0;
             foreach (var t in tweens.ToArray())
             {
-                var o = t.target as UnityEngine.Object;
-                if (t.target != null && (ReferenceEquals(t.target, targetOrId) || (targetOrId is int id && !ReferenceEquals(o, null) && o.GetInstanceID() == id)))
+                if ((t.target != null && ReferenceEquals(t.target, targetOrId)) || Equals(t.id, targetOrId))
                 {
                     t.killed = true;
                     tweens.Remove(t);
@@ -127,6 +126,12 @@ namespace DG.Tweening
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
         {
             t.unscaled = isIndependentUpdate;
+            return t;
+        }
+
+        public static T SetId<T>(this T t, object id) where T : Tween
+        {
+            t.id = id;
             return t;
         }
 

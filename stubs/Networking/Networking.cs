@@ -86,9 +86,9 @@ namespace UnityEngine.Networking
             else OnClientDisconnect(new NetworkConnection());
         }
 
+        // On a host only its own client stops; the server goes on.
         public void StopClient()
         {
-            if (server == this) { StopHost(); return; }
             var h = server;
             var c = toServer;
             if (ReferenceEquals(h, null)) return;

@@ -168,7 +168,7 @@ namespace UnityEngine
 
         public void Unload(bool unloadAllLoadedObjects)
         {
-            if (unloadAllLoadedObjects) foreach (var o in loaded) Resources.UnloadAsset(o);
+            if (unloadAllLoadedObjects) Resources.Drop(kv => loaded.Contains(kv.Value));
             loaded.Clear();
             paths.Clear();
         }

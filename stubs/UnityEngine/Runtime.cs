@@ -144,9 +144,24 @@ namespace UnityEngine
 
         public static ResourceRequest LoadAsync(string path) { return Engine.Queue(new ResourceRequest { path = path }); }
 
+        // As the engine, refuses what is not a single asset.
         public static void UnloadAsset(Object assetToUnload)
         {
-            foreach (string k in Engine.built.Where(kv => ReferenceEquals(kv.Value, assetToUnload)).Select(kv => kv.Key).ToList())
+            if (!assetToUnload || assetToUnload is GameObject || assetToUnload is Component || assetToUnload is AssetBundle)
+                Debug.LogError("UnloadAsset may only be used on individual assets and can not be used on GameObject's / Components or AssetBundles");
+            else Drop(kv => ReferenceEquals(kv.Value, assetToUnload));
+        }
+
+        // The loaded prefabs are freed: the next Load builds them anew.
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            Drop(kv => kv.Value is GameObject);
+            return new AsyncOperation { isDone = true, progress = 1 };
+        }
+
+        internal static void Drop(Func<KeyValuePair<string, Object>, bool> which)
+        {
+            foreach (string k in Engine.built.Where(which).Select(kv => kv.Key).ToList())
                 Engine.built.Remove(k);
         }
     }
