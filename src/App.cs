@@ -107,7 +107,7 @@ public class App : BaseScript
     {
         SLog("app launch.");
         GameObject appAsset = Resources.Load("App") as GameObject;
-        GameObject go = (GameObject)GameObject.Instantiate(appAsset);
+        GameObject go = GameObject.Instantiate(appAsset);
         go.name = "App";
         DontDestroyOnLoad(go);
     }

@@ -23,7 +23,7 @@ public class EventEmitter
 		}
 		else
 		{
-			callbacks = (List<EventDelegate>)events[name]; // it is reference, return value is not a copy.
+			callbacks = events[name]; // it is reference, return value is not a copy.
 		}
 		callbacks.Add(cb);
 	}
@@ -32,7 +32,7 @@ public class EventEmitter
 	{
 		if (events.ContainsKey(name))
 		{
-			List<EventDelegate> callbacks = (List<EventDelegate>)events[name];
+			List<EventDelegate> callbacks = events[name];
 			callbacks.Remove(cb);
 		}
 	}
@@ -41,7 +41,7 @@ public class EventEmitter
 	{
 		if (events.ContainsKey(name))
 		{
-			List<EventDelegate> callbacks = (List<EventDelegate>)events[name];
+			List<EventDelegate> callbacks = events[name];
 			// Count is read on each pass, so callbacks added during Emit run in the same emit.
 			// Removing one during Emit can skip the next one.
 			for (int i = 0; i < callbacks.Count; ++i)
@@ -58,7 +58,7 @@ public class EventEmitter
 		// the key.
 		if (events.ContainsKey(name))
 		{
-			List<EventDelegate> callbacks = (List<EventDelegate>)events[name];
+			List<EventDelegate> callbacks = events[name];
 			return (callbacks.Count > 0);
 		}
 

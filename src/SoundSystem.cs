@@ -94,7 +94,7 @@ public class SoundSystem : SystemBase
 		AudioSource source = GetAudioSource(prefix);
 		if (source == null)
 		{
-			GameObject go = (GameObject)Instantiate(prefabAudioSource);
+			GameObject go = Instantiate(prefabAudioSource);
 			// The prefix leads the name, so GetAudioSource finds the source again.
 			go.name = prefix + go.name;
 			source = go.GetComponent<AudioSource>();

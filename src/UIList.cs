@@ -29,7 +29,7 @@ public class UIList : UIWindow
         yield return App.UI.GetUIPrefabAsync(listPrefabName);
         var prefab = (GameObject)App.UI.asyncObject;
 
-        GameObject go = (GameObject)Instantiate(prefab, transform, false);
+        GameObject go = Instantiate(prefab, transform, false);
         goList = go;
         ListCtrl[] lists = go.GetComponentsInChildren<ListCtrl>();
         for (int i = 0; i < lists.Length; i++)

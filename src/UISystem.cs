@@ -147,7 +147,7 @@ public class UISystem : SystemBase
 	UIWindow Create(GameObject prefab, GameObject parent, string name)
 	{
 		if (!prefab) return null;
-		GameObject go = (GameObject)Instantiate(prefab, parent.transform, false);
+		GameObject go = Instantiate(prefab, parent.transform, false);
 		go.name = name;
 		UIWindow w = go.GetComponent<UIWindow>();
 		w.Name = name;

@@ -52,12 +52,12 @@ public static class Utility2d
     /// </summary>
     public static float ScreenScaleX
     {
-        get { return (float)adaptedScreenSize.x / Screen.width; }
+        get { return adaptedScreenSize.x / Screen.width; }
     }
 
     public static float ScreenScaleY
     {
-        get { return (float)adaptedScreenSize.y / Screen.height; }
+        get { return adaptedScreenSize.y / Screen.height; }
     }
 
     /// <summary>
