@@ -64,9 +64,9 @@ public class ChildrenSequence : BaseScript {
 		case Method.Color:
 			// methodParam picks a colour bank of three, e.g. 1 selects colour indices 3..5; banks
 			// past 2 throw.
-			int tMax = int.Parse(methodParam) * 3;
+			int colorOffset = int.Parse(methodParam) * 3;
 			i %= 3;
-			c.SetColor(GameCell.Index2ColorType(tMax + i));
+			c.SetColor(GameCell.Index2ColorType(colorOffset + i));
 			break;
 		case Method.Active:
 			ChildrenSelector.SelectMethod selMethod = ChildrenSelector.SelectMethod.None;

@@ -27,16 +27,16 @@ public class DataSystem : SystemBase
 			return;
 		}
 
-		JSONClass jsonn = new JSONClass ();
-		string str = jsonn.ToString ();
+		JSONClass jn = new JSONClass ();
+		string str = jn.ToString ();
 
 		//自动保存
-		float tempt = App.Instance.recordAutoSaveTime;
+		float autoSaveTime = App.Instance.recordAutoSaveTime;
 		// The auto-save time is held at 0 while writing and restored afterwards.
 		App.Instance.recordAutoSaveTime = 0;
 		Record.Set ("rec" + i, str);
 		Record.Save ();
-		App.Instance.recordAutoSaveTime = tempt;
+		App.Instance.recordAutoSaveTime = autoSaveTime;
 		
 		recordDirty = false;
 	}

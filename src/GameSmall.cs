@@ -291,10 +291,10 @@ public class GameSmall : GameBase
             var g = cells[i];
             if (g)
             {
-                var rbs = g.GetComponentsInChildren<GameCell>();
-                for (var k = 0; k < rbs.Length; k++)
+                var items = g.GetComponentsInChildren<GameCell>();
+                for (var k = 0; k < items.Length; k++)
                 {
-                    var item = rbs[k];
+                    var item = items[k];
                     // The cell may already be destroyed at this point, hence the checks.
                     if (item && item.gameObject && item.tag != "EndPoint") //可能在此时消除
                     {
@@ -304,10 +304,10 @@ public class GameSmall : GameBase
                 }
                 // Looked up after the Destroy calls, which only take effect at frame end, so
                 // doomed cells are also woken.
-                var rbs1 = g.GetComponentsInChildren<Rigidbody2D>();
-                for (int k = 0; k < rbs1.Length; k++)
+                var rbs = g.GetComponentsInChildren<Rigidbody2D>();
+                for (int k = 0; k < rbs.Length; k++)
                 {
-                    var rb = rbs1[k];
+                    var rb = rbs[k];
                     rb.WakeUp();
                     var gc = rb.GetComponent<GameCell>();
                     if (gc)

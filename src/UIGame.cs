@@ -120,10 +120,10 @@ public class UIGame : UIWindow
 
     public void ClearBullet()
     {
-        string ss = LevelBase.active && LevelBase.active.isBoss ? "0" : string.Empty;
+        string text = LevelBase.active && LevelBase.active.isBoss ? "0" : string.Empty;
         for (int i = 0; i < textBullets.Length; i++)
         {
-            textBullets[i].text = ss;
+            textBullets[i].text = text;
         }
     }
 

@@ -48,8 +48,8 @@ public class UIList : UIWindow
         list.onItemUpdate.AddListener(OnListUpdate);
         list.onItemReset.AddListener(OnListReset);
 
-        Transform titlet = go.transform.FindChild("title");
-        titlet.GetComponent<TextLocalized>().SetText(titleId);
+        Transform title = go.transform.FindChild("title");
+        title.GetComponent<TextLocalized>().SetText(titleId);
 
         // An empty array keeps the prefab's own item prefabs.
         if(listItemPrefabs.Length > 0)

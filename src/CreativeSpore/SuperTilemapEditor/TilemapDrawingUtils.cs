@@ -27,19 +27,19 @@ namespace CreativeSpore.SuperTilemapEditor
                 visitedPoints.AddLast(new Point(gridX, gridY));
                 while (visitedPoints.Count > 0)
                 {
-                    Point point4 = visitedPoints.First.Value;
+                    Point point = visitedPoints.First.Value;
                     visitedPoints.RemoveFirst();
-                    foreach (Point pw in new Point[] { new Point(0, -1), new Point(0, 1), new Point(-1, 0), new Point(1, 0) })
+                    foreach (Point offset in new Point[] { new Point(0, -1), new Point(0, 1), new Point(-1, 0), new Point(1, 0) })
                     {
-                        Point point7 = new Point(point4.X + pw.X, point4.Y + pw.Y);
-                        uint otherTileData = tilemap.GetTileData(point7.X, point7.Y);
-                        if (point7.X >= tilemap.MinGridX && point7.X <= tilemap.MaxGridX
-                            && point7.Y >= tilemap.MinGridY && point7.Y <= tilemap.MaxGridY
+                        Point neighbour = new Point(point.X + offset.X, point.Y + offset.Y);
+                        uint otherTileData = tilemap.GetTileData(neighbour.X, neighbour.Y);
+                        if (neighbour.X >= tilemap.MinGridX && neighbour.X <= tilemap.MaxGridX
+                            && neighbour.Y >= tilemap.MinGridY && neighbour.Y <= tilemap.MaxGridY
                             && ((useBrushIdToCompare && Tileset.GetBrushIdFromTileData(originalTileData) == Tileset.GetBrushIdFromTileData(otherTileData))
                                 || (!useBrushIdToCompare && originalTileData == otherTileData)))
                         {
-                            visitedPoints.AddLast(point7);
-                            tilemap.SetTileData(point7.X, point7.Y, tileData);
+                            visitedPoints.AddLast(neighbour);
+                            tilemap.SetTileData(neighbour.X, neighbour.Y, tileData);
                         }
                     }
                     float fFillElapsedTime = Time.realtimeSinceStartup - fTimeFillStarted;
@@ -77,23 +77,23 @@ namespace CreativeSpore.SuperTilemapEditor
                     visitedPoints.AddLast(new Point(gridX, gridY));
                     while (visitedPoints.Count > 0)
                     {
-                        Point point4 = visitedPoints.First.Value;
+                        Point point = visitedPoints.First.Value;
                         visitedPoints.RemoveFirst();
 
-                        foreach (Point pw in new Point[] { new Point(0, -1), new Point(0, 1), new Point(-1, 0), new Point(1, 0) })
+                        foreach (Point offset in new Point[] { new Point(0, -1), new Point(0, 1), new Point(-1, 0), new Point(1, 0) })
                         {
-                            Point point7 = new Point(point4.X + pw.X, point4.Y + pw.Y);
-                            if (point7.X >= tilemap.MinGridX && point7.X <= tilemap.MaxGridX
-                                && point7.Y >= tilemap.MinGridY && point7.Y <= tilemap.MaxGridY
-                                && avoidanceGrid[(point7.Y - tilemap.MinGridY) * tilemap.GridWidth + point7.X - tilemap.MinGridX] == false)
+                            Point neighbour = new Point(point.X + offset.X, point.Y + offset.Y);
+                            if (neighbour.X >= tilemap.MinGridX && neighbour.X <= tilemap.MaxGridX
+                                && neighbour.Y >= tilemap.MinGridY && neighbour.Y <= tilemap.MaxGridY
+                                && avoidanceGrid[(neighbour.Y - tilemap.MinGridY) * tilemap.GridWidth + neighbour.X - tilemap.MinGridX] == false)
                             {
-                                uint otherTileData = tilemap.GetTileData(point7.X, point7.Y);
+                                uint otherTileData = tilemap.GetTileData(neighbour.X, neighbour.Y);
                                 if ((useBrushIdToCompare && Tileset.GetBrushIdFromTileData(originalTileData) == Tileset.GetBrushIdFromTileData(otherTileData))
                                     || (!useBrushIdToCompare && originalTileData == otherTileData))
                                 {
-                                    visitedPoints.AddLast(point7);
-                                    avoidanceGrid[(point7.Y - tilemap.MinGridY) * tilemap.GridWidth + point7.X - tilemap.MinGridX] = true;
-                                    outFilledPoints.Add(Vector2.Scale(new Vector2(point7.X, point7.Y), tilemap.CellSize));
+                                    visitedPoints.AddLast(neighbour);
+                                    avoidanceGrid[(neighbour.Y - tilemap.MinGridY) * tilemap.GridWidth + neighbour.X - tilemap.MinGridX] = true;
+                                    outFilledPoints.Add(Vector2.Scale(new Vector2(neighbour.X, neighbour.Y), tilemap.CellSize));
                                     if (outFilledPoints.Count >= maxPoints)
                                     {
                                         return;
