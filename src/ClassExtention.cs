@@ -38,16 +38,14 @@ public static class ClassExtention
         Transform[] s = new Transform[n];
         for (int i = 0; i < n; ++i)
         {
-            Transform c = t.GetChild(i);
-            s[i] = c;
+            s[i] = t.GetChild(i);
         }
         return s;
     }
     // gameobject
     public static EventTriggerListener GetEventTriggerListener(this GameObject go)
     {
-        EventTriggerListener listener = EventTriggerListener.Get(go);
-        return listener;
+        return EventTriggerListener.Get(go);
     }
     // Text
     public static void SetText(this Text t, string id)

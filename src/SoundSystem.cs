@@ -110,10 +110,9 @@ public class SoundSystem : SystemBase
 			playingSounds.Add(source);
 		}
 
-		string c = category;
-		if (!source.name.EndsWith(c))
+		if (!source.name.EndsWith(category))
 		{
-			source.name += c;
+			source.name += category;
 		}
 
 		source.loop = loop;

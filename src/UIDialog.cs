@@ -47,9 +47,7 @@ public class UIDialog : UIWindow
 	{
 		int i = instanceCount++;
 		UIContainer uc = App.UI.GetContainer((int)level);
-        UIWindow iui = App.UI.Show("dialog", uc.gameObject, "dialog" + i.ToString());
-		UIDialog ud = iui as UIDialog;
-		return ud;
+        return App.UI.Show("dialog", uc.gameObject, "dialog" + i.ToString()) as UIDialog;
 	}
 
 	public static UIDialog ShowDialog(string content, string title = "",

@@ -37,9 +37,8 @@ public class UITip : UIWindow
 
 		Sequence sequence = DOTween.Sequence();
 
-		Transform transformObj = obj;
-		transformObj.localPosition = Vector3.zero;
-		sequence.Append(transformObj.DOLocalMoveY (100, 1));
+		obj.localPosition = Vector3.zero;
+		sequence.Append(obj.DOLocalMoveY (100, 1));
 
 		// show
 		text.GetComponent<CanvasRenderer>().SetAlpha(0.0f);
@@ -47,14 +46,14 @@ public class UITip : UIWindow
 		image.GetComponent<CanvasRenderer>().SetAlpha(0.0f);
 		image.CrossFadeAlpha(1.0f, 1.0f, true);
 
-		Tween tween = transformObj.DOLocalMoveY (100, 1);
+		Tween tween = obj.DOLocalMoveY (100, 1);
 		sequence.Append(tween);
 		tween.onComplete = delegate() {
 			text.CrossFadeAlpha(0.0f, 1.0f, true);
 			image.CrossFadeAlpha(0.0f, 1.0f, true);
 		};
 
-		tween = transformObj.DOLocalMoveY (100, 1);
+		tween = obj.DOLocalMoveY (100, 1);
 		sequence.Append(tween);
 		sequence.SetUpdate(true);
 		tween.onComplete = delegate() {
