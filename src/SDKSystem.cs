@@ -242,7 +242,7 @@ public class SDKSystem : SystemBase, IStoreListener
 
 	AdsConfig GetAdsConfig()
 	{
-		int platform = 1;
+		int platform = (int)AdsPlatform.Android;
 		if (platform >= 0 && platform < adsConfig.Length)
 		{
 			return adsConfig[platform];
@@ -330,7 +330,7 @@ public class SDKSystem : SystemBase, IStoreListener
 		BaseScript.SLogWarn("ShowAd: {0}, {1}", type, show);
 
 		switch (type) {
-		case 0:
+		case (int)AdsType.Banner:
 			if (show)
 			{
 				admob.showBannerRelative(AdSize.Banner, (int)sdk.bannerPos, 0, "defaultBanner");
@@ -340,7 +340,7 @@ public class SDKSystem : SystemBase, IStoreListener
 				admob.removeBanner("defaultBanner");
 			}
 			break;
-		case 1:
+		case (int)AdsType.Inter:
 			if (show)
 			{
 				if (admob.isInterstitialReady())
@@ -355,7 +355,7 @@ public class SDKSystem : SystemBase, IStoreListener
                 admob.loadInterstitial();
             }
 			break;
-		case 2:
+		case (int)AdsType.Video:
 			AdsConfig config = sdk.GetAdsConfig();
 			if (config != null) {
 				if (show)
