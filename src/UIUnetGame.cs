@@ -141,6 +141,9 @@ public class UIUnetGame : UIWindow
         Common.OnEvent("client_disconnect_host", OnClientDisconnectFromHost);
         Common.OnEvent("server_shutdown", OnServerShutdown);
         Common.OnEvent("server_disconnect", OnServerDisconnect);
+        Common.OnEvent("server_start", OnServerStart);
+        Common.OnEvent("server_stop", OnServerStop);
+        Common.OnEvent("client_start", OnClientStart);
     }
 
     protected override void Remove()
@@ -150,6 +153,23 @@ public class UIUnetGame : UIWindow
         Common.OffEvent("client_disconnect_host", OnClientDisconnectFromHost);
         Common.OffEvent("server_shutdown", OnServerShutdown);
         Common.OffEvent("server_disconnect", OnServerDisconnect);
+        Common.OffEvent("server_start", OnServerStart);
+        Common.OffEvent("server_stop", OnServerStop);
+        Common.OffEvent("client_start", OnClientStart);
+    }
+
+    protected virtual void OnServerStart(object p)
+    {
+        StartServer();
+    }
+    protected virtual void OnServerStop(object p)
+    {
+        StopServer();
+    }
+    protected virtual void OnClientStart(object p)
+    {
+        serverAddress = (string)p;
+        StartClient();
     }
 
     protected virtual void OnClientDisconnect(object p)

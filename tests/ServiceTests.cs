@@ -110,22 +110,28 @@ public class ServiceTests : IDisposable
         var host = (UIUnetDiscovery)App.UI.Show("unet_discovery");
         Boot.Click("btnServer");
         Assert.True(g.networkMgr.isNetworkActive);
+        Boot.Click("btnServer"); // the lobby's Stop
+        Assert.False(g.networkMgr.isNetworkActive);
+        Assert.Null(Dialog());
+        Boot.Click("btnServer");
         var peer = new GameObject("peer").AddComponent<MyNetworkManager>();
         var finder = (UIUnetDiscovery)App.UI.Show("unet_discovery", App.UI.GetContainer(0).gameObject, "finder");
         In(finder, "btnClient");
         Engine.Step();
         Assert.Equal("127.0.0.1", finder.dropdownConnect.options.Single().text);
         Assert.Equal("Found: HELLO", finder.textClientMsg.GetComponent<Text>().text);
-        In(finder, "btnConnect");
+        // the finder's connect would reach this game window too, so the second device joins directly
+        peer.StartClient();
         Assert.True(peer.isNetworkActive);
         Assert.False(host.IsShowing() || finder.IsShowing());
         peer.StopClient();
         Assert.Contains("Player 1 left", Tips());
-        Boot.Click("btnStop"); // stops the client only: the lobby started the host
-        g.networkMgr.StopHost();
-        Boot.Click("btnJoin");
-        Assert.Equal("Lost the connection to the host.", Dialog());
+        peer.StartClient();
+        Boot.Click("btnStop");
+        Assert.False(peer.isNetworkActive);
+        Assert.Equal("Lost the connection to the host.", Dialog()); // the peer's, heard in this process
         peer.StartHost();
+        Assert.True(peer.isNetworkActive);
         Boot.Click("btnPositive");
         Assert.True(g.networkMgr.isNetworkActive && Dialog() == null);
     }
